@@ -87,6 +87,8 @@ namespace TrackIt.Core.FileStorage
         public override void OnInit(object initData)
         {
             _credentials = (SecurityCredentials)initData;
+            SecureDelegator = new FileStorageSecureDelegator();
+            SecureDelegator.OnInit(initData);
         }
 
         public override void OnReinit(object initData)

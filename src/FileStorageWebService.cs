@@ -142,7 +142,7 @@ namespace TrackIt.Core.FileStorage
         /// path collection is handled.
         /// </summary>
         [System.Web.Services.WebMethodAttribute(MessageName="DeletestringrepositoryNameICollectionstringpaths")]
-        public void Delete(SecurityCredentials credentials, string repositoryName, ICollection<string> paths)
+        public void Delete(SecurityCredentials credentials, string repositoryName, string[] paths)
         {
             try
             {
@@ -193,7 +193,7 @@ namespace TrackIt.Core.FileStorage
         /// One source copied to many destinations in a single component session.
         /// </summary>
         [System.Web.Services.WebMethodAttribute(MessageName = "CopystringrepositoryNamestringsourcePathICollectionstringdestinationPaths")]
-        public void Copy(SecurityCredentials credentials, string repositoryName, string sourcePath, ICollection<string> destinationPaths)
+        public void Copy(SecurityCredentials credentials, string repositoryName, string sourcePath, string[] destinationPaths)
         {
             try
             {

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="TrackIt.Core.FileStorage.FileStorageWebService, TrackIt.Core.FileStorage" %>
