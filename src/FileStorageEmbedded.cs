@@ -25,7 +25,7 @@ namespace TrackIt.Core.FileStorage
                 Observer.PreGet(repositoryName, path);
             }
 
-            string filePath = GetFilePath(repositoryName, path);
+            string filePath = Path.Combine(GetRepositoryDirectory(repositoryName), path);
             FileContent fileContent = null;
             Execute(repositoryName, delegate { fileContent = new FileContent(filePath); }, null, path);
 
@@ -44,7 +44,7 @@ namespace TrackIt.Core.FileStorage
                 Observer.PreCreate(fileContent, repositoryName, path);
             }
 
-            string filePath = GetFilePath(repositoryName, path);
+            string filePath = Path.Combine(GetRepositoryDirectory(repositoryName), path);
             Execute(repositoryName, delegate
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(filePath));
@@ -64,7 +64,7 @@ namespace TrackIt.Core.FileStorage
                 Observer.PreDelete(repositoryName, path);
             }
 
-            DeletePath(repositoryName, path);
+            DeletePath(repositoryName, Path.Combine(GetRepositoryDirectory(repositoryName), path));
 
             if (Observer != null)
             {
@@ -79,9 +79,10 @@ namespace TrackIt.Core.FileStorage
                 Observer.PreDelete(repositoryName, paths);
             }
 
+            string repositoryDirectory = GetRepositoryDirectory(repositoryName);
             foreach (string path in paths)
             {
-                DeletePath(repositoryName, path);
+                DeletePath(repositoryName, Path.Combine(repositoryDirectory, path));
             }
 
             if (Observer != null)
@@ -97,7 +98,7 @@ namespace TrackIt.Core.FileStorage
                 Observer.PreCopy(repositoryName, sourcePath, destinationPath);
             }
 
-            CopyFile(repositoryName, sourcePath, destinationPath);
+            CopyFile(repositoryName, GetRepositoryDirectory(repositoryName), sourcePath, destinationPath);
 
             if (Observer != null)
             {
@@ -112,9 +113,10 @@ namespace TrackIt.Core.FileStorage
                 Observer.PreCopy(repositoryName, sourcePath, destinationPaths);
             }
 
+            string repositoryDirectory = GetRepositoryDirectory(repositoryName);
             foreach (string destinationPath in destinationPaths)
             {
-                CopyFile(repositoryName, sourcePath, destinationPath);
+                CopyFile(repositoryName, repositoryDirectory, sourcePath, destinationPath);
             }
 
             if (Observer != null)
@@ -133,7 +135,7 @@ namespace TrackIt.Core.FileStorage
                 Observer.PreRename(repositoryName, sourcePath, destinationName);
             }
 
-            string sourceFilePath = GetFilePath(repositoryName, sourcePath);
+            string sourceFilePath = Path.Combine(GetRepositoryDirectory(repositoryName), sourcePath);
             string destinationFilePath = Path.Combine(Path.GetDirectoryName(sourceFilePath), destinationName);
             Execute(repositoryName, delegate { File.Move(sourceFilePath, destinationFilePath); }, FileStorageErrorCode.Rename, sourcePath, destinationName);
 
@@ -146,9 +148,8 @@ namespace TrackIt.Core.FileStorage
         /// <summary>
         /// A path that names an entity's folder deletes the folder with its files.
         /// </summary>
-        private void DeletePath(string repositoryName, string path)
+        private static void DeletePath(string repositoryName, string filePath)
         {
-            string filePath = GetFilePath(repositoryName, path);
             Execute(repositoryName, delegate
             {
                 if (Directory.Exists(filePath))
@@ -159,13 +160,13 @@ namespace TrackIt.Core.FileStorage
                 {
                     File.Delete(filePath);
                 }
-            }, null, path);
+            }, null);
         }
 
-        private void CopyFile(string repositoryName, string sourcePath, string destinationPath)
+        private static void CopyFile(string repositoryName, string repositoryDirectory, string sourcePath, string destinationPath)
         {
-            string sourceFilePath = GetFilePath(repositoryName, sourcePath);
-            string destinationFilePath = GetFilePath(repositoryName, destinationPath);
+            string sourceFilePath = Path.Combine(repositoryDirectory, sourcePath);
+            string destinationFilePath = Path.Combine(repositoryDirectory, destinationPath);
             Execute(repositoryName, delegate
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(destinationFilePath));
@@ -174,9 +175,10 @@ namespace TrackIt.Core.FileStorage
         }
 
         /// <summary>
-        /// Throws when the repository is not configured or its folder does not exist.
+        /// Read from the configuration once per operation; throws when the repository is not configured or
+        /// its folder does not exist.
         /// </summary>
-        private static string GetFilePath(string repositoryName, string path)
+        private static string GetRepositoryDirectory(string repositoryName)
         {
             string repositoryDirectory = Configuration[repositoryName];
             if (string.IsNullOrEmpty(repositoryDirectory))
@@ -190,7 +192,7 @@ namespace TrackIt.Core.FileStorage
                 throw new RepositoryDirectoryNotFoundException(new DirectoryNotFoundException(repositoryDirectory), FileStorageErrorCode.RepositoryConfiguration, repositoryName);
             }
 
-            return Path.Combine(repositoryDirectory, path);
+            return repositoryDirectory;
         }
 
         /// <summary>
