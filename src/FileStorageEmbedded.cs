@@ -27,7 +27,7 @@ namespace TrackIt.Core.FileStorage
 
             string filePath = Path.Combine(GetRepositoryDirectory(repositoryName), path);
             FileContent fileContent = null;
-            Execute(repositoryName, delegate { fileContent = new FileContent(filePath); }, null, path);
+            Execute(repositoryName, delegate { fileContent = new FileContent(filePath); }, null);
 
             if (Observer != null)
             {
@@ -49,7 +49,7 @@ namespace TrackIt.Core.FileStorage
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(filePath));
                 File.WriteAllBytes(filePath, fileContent.RawBytes);
-            }, null, path);
+            }, null);
 
             if (Observer != null)
             {
