@@ -22,10 +22,10 @@ namespace TrackIt.Core.FileStorage
         /// </summary>
         private static object _cacheKeyMapLock = new object();
         /// <summary>
-        /// Static and replaced by each OnInit, so creating a new instance drops the locks any
-        /// running instance holds.
+        /// Static and shared by every instance; OnInit only adds keys, so a new instance keeps the
+        /// locks any running instance holds.
         /// </summary>
-        private static Dictionary<string, object> _cacheLocksMap;
+        private static Dictionary<string, object> _cacheLocksMap = new Dictionary<string, object>();
         private static string _fileStorageCacheDirectoryPath;
         private static string _imageCacheDirectoryPath;
 
@@ -80,8 +80,6 @@ namespace TrackIt.Core.FileStorage
 
         private void InitCache()
         {
-            _cacheLocksMap = new Dictionary<string, object>();
-
             string repositoryDirectory;
             string filename;
             foreach (string directoryPath in Directory.GetDirectories(FileStorageCacheDirectoryPath))
@@ -94,7 +92,7 @@ namespace TrackIt.Core.FileStorage
                     filename = Path.GetFileName(cachedFilePath);
                     // Keys built here are "Images\name", while Get and Create lock on the bare
                     // path, so preloaded keys may not match later lookups.
-                    _cacheLocksMap[Path.Combine(repositoryDirectory, filename)] = new object();                    
+                    GetCacheKeyLock(Path.Combine(repositoryDirectory, filename));
                 }
             }
         }
@@ -143,8 +141,8 @@ namespace TrackIt.Core.FileStorage
                 {
                     //get from remote server
                     fileContent = base.Get(repositoryName, path);
-                    // A failure to write the cache is only logged; the content fetched remotely is
-                    // still returned.
+                    // A failure to write the cache is logged and the partly written copy removed; the
+                    // content fetched remotely is still returned.
                     try
                     {
                         string parentDirectoryPath = Path.GetDirectoryName(cachedFilePath);
@@ -158,6 +156,10 @@ namespace TrackIt.Core.FileStorage
                     catch (System.Exception exception)
                     {
                         Log.Error(exception, "When retrieving {0}", cachedFilePath);
+                        if (File.Exists(cachedFilePath))
+                        {
+                            File.Delete(cachedFilePath);
+                        }
                     }
                 }
                 else
@@ -202,6 +204,11 @@ namespace TrackIt.Core.FileStorage
                 catch (System.Exception exception)
                 {
                     Log.Error(exception, "When retrieving {0}", cachedFilePath);
+                    // A partly written copy would be returned by every later Get.
+                    if (File.Exists(cachedFilePath))
+                    {
+                        File.Delete(cachedFilePath);
+                    }
                 }
             }
         }

@@ -149,9 +149,12 @@ namespace TrackIt.Core.FileStorage
                     {
                         // One observer object is created lazily and shared by every instance the
                         // factory returns.
-                        if (Observer == null)
+                        lock (FactoryInitializationLock)
                         {
-                            Observer = (AbstractFileStorageObserver)System.Activator.CreateInstance(_observerClassType);
+                            if (Observer == null)
+                            {
+                                Observer = (AbstractFileStorageObserver)System.Activator.CreateInstance(_observerClassType);
+                            }
                         }
                         sc.Observer = Observer;
                     }

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using TrackIt.Core.Configuration;
 using TrackIt.Core.Credential;
 using Xunit;
@@ -80,12 +82,54 @@ namespace TrackIt.Core.FileStorage.ClientTests
         }
 
         [Fact]
+        public void ANewInstanceKeepsTheImageLockThatARunningGetHolds()
+        {
+            HeldDelegator first = new HeldDelegator();
+            HeldDelegator second = new HeldDelegator();
+            second.Release.Set();
+            using (FileStorageInterceptor storage = (FileStorageInterceptor)GetStorage())
+            {
+                storage.SecureDelegator = first;
+                Task<FileContent> firstGet = Task.Run(() => storage.Get("ImageRepository", "300/a.png"));
+                Assert.True(first.Entered.Wait(10000));
+                using (FileStorageInterceptor other = (FileStorageInterceptor)GetStorage())
+                {
+                    other.SecureDelegator = second;
+                    Task<FileContent> secondGet = Task.Run(() => other.Get("ImageRepository", "300/a.png"));
+                    Assert.False(second.Entered.Wait(500));
+
+                    first.Release.Set();
+                    Assert.Equal(Bytes, secondGet.Result.RawBytes);
+                    Assert.False(second.Entered.IsSet);
+                }
+            }
+
+            File.Delete(Path.Combine(CacheConfigurationValues.ClientDataCacheRootPath, "FileStorageCache", "Images", "300", "a.png"));
+        }
+
+        [Fact]
         public void RepositoryTheServerDoesNotKnowFailsWithItsMessage()
         {
             using (FileStorage storage = GetStorage())
             {
                 Exception exception = Assert.ThrowsAny<Exception>(() => storage.Get("Nowhere", "1/a.txt"));
                 Assert.Contains("The repository is not configured. Repository Name=Nowhere", exception.Message);
+            }
+        }
+
+        /// <summary>
+        /// The service's client, but each Get waits until released and answers the test's bytes.
+        /// </summary>
+        private class HeldDelegator : FileStorageSecureDelegator, IFileStorageSecureDelegator
+        {
+            public readonly ManualResetEventSlim Entered = new ManualResetEventSlim();
+            public readonly ManualResetEventSlim Release = new ManualResetEventSlim();
+
+            FileContent IFileStorageSecureDelegator.Get(SecurityCredentials credentials, string repositoryName, string path)
+            {
+                Entered.Set();
+                Release.Wait();
+                return new FileContent(Bytes);
             }
         }
     }
