@@ -99,6 +99,7 @@ namespace TrackIt.Core.FileStorage.ClientTests
                     Assert.False(second.Entered.Wait(500));
 
                     first.Release.Set();
+                    Assert.Equal(Bytes, firstGet.Result.RawBytes);
                     Assert.Equal(Bytes, secondGet.Result.RawBytes);
                     Assert.False(second.Entered.IsSet);
                 }
