@@ -1,4 +1,3 @@
-using FileContentClass = TrackIt.Core.FileStorage.FileContent;
 using System.Collections.Generic;
 
 namespace TrackIt.Core.FileStorage
@@ -9,8 +8,8 @@ namespace TrackIt.Core.FileStorage
         public abstract void PreGet(string repositoryName, string path);
         public abstract void PostGet(string repositoryName, string path);
 
-        public abstract void PreCreate(FileContentClass fileContent, string repositoryName, string path);
-        public abstract void PostCreate(FileContentClass fileContent, string repositoryName, string path);
+        public abstract void PreCreate(FileContent fileContent, string repositoryName, string path);
+        public abstract void PostCreate(FileContent fileContent, string repositoryName, string path);
 
         public abstract void PreDelete(string repositoryName, string path);
         public abstract void PostDelete(string repositoryName, string path);
