@@ -68,7 +68,7 @@ namespace TrackIt.Core.FileStorage
             return GetInstance(ComponentInstanceType.Mixed, credentials, host, port);
         }
 
-        //Factory method to return stratergy (wrapper) type.
+        //Factory method to return strategy (wrapper) type.
         private static FileStorage GetInstance(ComponentInstanceType requestedInstanceType, SecurityCredentials credentials, string host, int port)
         {
             try
@@ -132,19 +132,19 @@ namespace TrackIt.Core.FileStorage
                     }
                 }
 
-                FileStorage sc = null;
+                FileStorage fileStorage = null;
                 if (_wrapperImplementationClassType != null)
                 {
-                    sc = (FileStorage)(System.Activator.CreateInstance(_wrapperImplementationClassType));
+                    fileStorage = (FileStorage)System.Activator.CreateInstance(_wrapperImplementationClassType);
                     if (ValueUtility.IsNotEmptyOrNullString(host))
                     {
-                        sc.Host = host;
+                        fileStorage.Host = host;
                     }
                     if (port > 0)
                     {
-                        sc.Port = port;
+                        fileStorage.Port = port;
                     }
-                    sc.OnInit(credentials);
+                    fileStorage.OnInit(credentials);
                     if (_observerClassType != null)
                     {
                         // One observer object is created lazily and shared by every instance the
@@ -156,11 +156,11 @@ namespace TrackIt.Core.FileStorage
                                 Observer = (AbstractFileStorageObserver)System.Activator.CreateInstance(_observerClassType);
                             }
                         }
-                        sc.Observer = Observer;
+                        fileStorage.Observer = Observer;
                     }
                 }
 
-                return sc;
+                return fileStorage;
             }
             catch (TrackIt.Framework.ErrorHandling.BaseException)
             {
