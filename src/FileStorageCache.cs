@@ -133,8 +133,7 @@ namespace TrackIt.Core.FileStorage
             // file at the same time.
             lock (GetCacheKeyLock(path))
             {
-                string cachedFilePath;
-                cachedFilePath = GetCachedFilePath(repositoryName, path);
+                string cachedFilePath = GetCachedFilePath(repositoryName, path);
 
                 FileContent fileContent;
                 if (!File.Exists(cachedFilePath))
@@ -186,8 +185,7 @@ namespace TrackIt.Core.FileStorage
 
             lock (GetCacheKeyLock(path))
             {
-                string cachedFilePath;
-                cachedFilePath = GetCachedFilePath(repositoryName, path);
+                string cachedFilePath = GetCachedFilePath(repositoryName, path);
                 try
                 {
                     string parentDirectoryPath = Path.GetDirectoryName(cachedFilePath);

@@ -46,8 +46,7 @@ namespace TrackIt.Core.FileStorage
         /// </summary>
         public override FileContent Get(string repositoryName, string path)
         {
-            FileContent fileContent = SecureDelegator.Get(_credentials, repositoryName, path);
-            return fileContent;
+            return SecureDelegator.Get(_credentials, repositoryName, path);
         }
 
         public override void Create(FileContent fileContent, string repositoryName, string path)
