@@ -17,11 +17,11 @@ namespace TrackIt.Core.FileStorage
     {
         InstanceInformation GetInstanceInformation();
 
+        bool IsRunning { get; }
         /// <summary>
         /// Host and Port are settable so the target endpoint can be set before the lifecycle
         /// methods run.
         /// </summary>
-        bool IsRunning { get; }
         string Host { get; set; }
         int Port { get; set; }
 
